@@ -67,10 +67,7 @@ namespace CookbookRevitHelpers
                     else
                     {
 
-                        // This adds under the recipe key rather than the inner key, so if the two
-                        // differ, the ContainsKey check above never finds it and a second recipe
-                        // with the same key throws.
-                        dict_recipesParameter.Add(recipe.Key, currentDict.Value);
+                        dict_recipesParameter.Add(currentDict.Key, currentDict.Value);
 
                     }
                 }
