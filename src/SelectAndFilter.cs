@@ -100,12 +100,12 @@ namespace CookbookRevitHelpers
 
             List<Element> includedElements = new List<Element>();
 
-            foreach (var listOrderedParameters in allElements)
+            foreach (var element in allElements)
             {
                 // Only elements that carry a parameter named "Family" are kept.
-                if (listOrderedParameters.GetParameters("Family").Count > 0)
+                if (element.GetParameters("Family").Count > 0)
                 {
-                    includedElements.Add(listOrderedParameters);
+                    includedElements.Add(element);
                 }
             }
 
@@ -160,11 +160,11 @@ namespace CookbookRevitHelpers
 
             List<Element> includedElements = new List<Element>();
 
-            foreach (var listOrderedParameters in allElements)
+            foreach (var element in allElements)
             {
-                if (listOrderedParameters.GetParameters("Family").Count > 0)
+                if (element.GetParameters("Family").Count > 0)
                 {
-                    includedElements.Add(listOrderedParameters);
+                    includedElements.Add(element);
                 }
             }
 
