@@ -32,12 +32,12 @@ namespace CookbookRevitHelpers
 
             //Check if Elements match Recipes based on Project Parameter
             var matchedElements = new Dictionary<string, List<Element>>();
-            foreach (var element in Elements)
+            foreach (var elementGroup in Elements)
             {
                 // Element groups whose parameter value has no recipe are dropped here.
-                if (Recipes.ContainsKey(element.Key))
+                if (Recipes.ContainsKey(elementGroup.Key))
                 {
-                    matchedElements.Add(element.Key, element.Value);
+                    matchedElements.Add(elementGroup.Key, elementGroup.Value);
                 }
             }
             Elements = null;
@@ -47,9 +47,9 @@ namespace CookbookRevitHelpers
             //Create Dictionary with Keys foreach Recipes
             //Create inner Dictionaries foreach recipes that items are identcall for both
             var dict_recipesParameter = new Dictionary<string, Dictionary<string, RevitParameter>>();
-            foreach (KeyValuePair<string, List<Recipe>> recipe in Recipes)
+            foreach (KeyValuePair<string, List<Recipe>> recipeGroup in Recipes)
             {
-                var dict_ByRecipes = RevitParameter.ByRecipes(recipe.Value);
+                var dict_ByRecipes = RevitParameter.ByRecipes(recipeGroup.Value);
                 foreach (var currentDict in dict_ByRecipes)
                 {
                     // When two recipes yield the same inner key, the parameter sets are merged and
@@ -218,14 +218,14 @@ namespace CookbookRevitHelpers
             // A null Keys gives two empty results; a null Elements with non-null Keys throws.
             if (Keys != null)
             {
-                foreach (var element in Elements)
+                foreach (var elementGroup in Elements)
                 {
                     // List.Contains is a linear scan, so this costs Keys.Count times the number of
                     // groups.
-                    if (Keys.Contains(element.Key))
-                        matchedKeys.Add(element.Key, element.Value);
+                    if (Keys.Contains(elementGroup.Key))
+                        matchedKeys.Add(elementGroup.Key, elementGroup.Value);
                     else
-                        missedKeys.Add(element.Key, element.Value);
+                        missedKeys.Add(elementGroup.Key, elementGroup.Value);
                 }
             }
             return new Dictionary<string, object>
